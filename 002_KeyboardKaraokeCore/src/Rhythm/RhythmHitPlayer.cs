@@ -1,3 +1,4 @@
+using KeyboardKaraoke.Core.Rhythm.Setting;
 using UnityEngine;
 using System;
 
@@ -24,6 +25,7 @@ namespace KeyboardKaraoke.Core.Rhythm {
 		private AudioClip[] _soundsMapRelease;
 
 		private void Start() {
+			_audioSource.volume = AudioSetting.Current.GetVolume(AudioSettingType.Hit);
 			// Indexed by HitStatus, so Perfect, Good, Bad must keep values 0, 1, 2 in that order.
 			_soundsMap = new AudioClip[] { _perfectSound, _goodSound, _badSound };
 			_soundsMapRelease = new AudioClip[] { _perfectRelease, _goodRelease, _badRelease };

@@ -1,0 +1,8 @@
+namespace KeyboardKaraoke.Core.Rhythm {
+	public enum HitStatus {
+		Perfect,
+		Good,
+		Bad,
+		Miss
+	}
+}

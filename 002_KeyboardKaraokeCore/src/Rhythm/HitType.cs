@@ -1,0 +1,8 @@
+namespace KeyboardKaraoke.Core.Rhythm {
+	public enum HitType {
+		Normal,
+		Press,
+		Release,
+		NotationEnd = Release
+	}
+}

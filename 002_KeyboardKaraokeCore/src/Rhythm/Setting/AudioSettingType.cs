@@ -1,0 +1,7 @@
+namespace KeyboardKaraoke.Core.Rhythm.Setting {
+	public enum AudioSettingType {
+		Bgm,
+		Sound,
+		Hit
+	}
+}
