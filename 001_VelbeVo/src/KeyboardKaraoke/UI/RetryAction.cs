@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 namespace KeyboardKaraoke.UI
 {
@@ -8,6 +9,11 @@ namespace KeyboardKaraoke.UI
         {
             // Reloads the play scene with the song already held by the manager.
             GameManager.Current.Replay();
+        }
+
+        public void BackToList()
+        {
+            SceneManager.LoadScene(GameManager.Current.ListScene);
         }
     }
 }

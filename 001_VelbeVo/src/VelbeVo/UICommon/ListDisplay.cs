@@ -129,7 +129,7 @@ namespace VelbeVo.UICommon
 
         private void ClearContents()
         {
-            foreach (var toggleSetter in GetComponentsInChildren<IInputScrollElementData<T>>())
+            foreach (var toggleSetter in _appendTarget.GetComponentsInChildren<IInputScrollElementData<T>>())
             {
                 var component = toggleSetter as MonoBehaviour;
                 if (component != null)
