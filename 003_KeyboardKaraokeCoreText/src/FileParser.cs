@@ -238,6 +238,7 @@ namespace KeyboardKaraoke.Core.Text
             textReader.Peek();
             var maxCharInChunk = _textParser.GetMaxCharsInChunk(textReader);
             textReader.BaseStream.Position = 0;
+            textReader.DiscardBufferedData();
             textReader.ReadLine();
             textReader.ReadLine();
 

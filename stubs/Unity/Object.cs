@@ -184,7 +184,7 @@ namespace UnityEngine
 
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
-            return Tree().Where(o => includeInactive || o.activeInHierarchy).SelectMany(o => o.GetComponents<T>()).ToArray();
+            return Tree(includeInactive).SelectMany(o => o.GetComponents<T>()).ToArray();
         }
 
         public T GetComponentInParent<T>()
@@ -206,12 +206,13 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// This object and all below it, depth first.
+        /// This object and those below it, depth first; without the inactive ones, those that are
+        /// set inactive below it and theirs are left out.
         /// </summary>
-        internal IEnumerable<GameObject> Tree()
+        internal IEnumerable<GameObject> Tree(bool includeInactive = true)
         {
             yield return this;
-            foreach (var child in transform.Children.SelectMany(c => c.gameObject.Tree()))
+            foreach (var child in transform.Children.Where(c => includeInactive || c.gameObject.ActiveSelf).SelectMany(c => c.gameObject.Tree(includeInactive)))
             {
                 yield return child;
             }
