@@ -3,6 +3,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using Microsoft.Win32.SafeHandles;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -50,7 +51,7 @@ namespace Example
         /// </summary>
         private static void ReadInput()
         {
-            using var input = new StreamReader(Console.OpenStandardInput());
+            using var input = new StreamReader(new FileStream(new SafeFileHandle(IntPtr.Zero, false), FileAccess.Read, 1));
             var lineStart = true;
             int read;
             while ((read = input.Read()) >= 0)
