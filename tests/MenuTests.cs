@@ -138,8 +138,8 @@ namespace Tests
             game.Do("click Settings");
             Assert.True(Shown("SettingsPanel"));
 
-            game.Do("click CloseSettings").Do("click Exit").Do("click Yes");
-            Assert.False(Engine.Running);
+            game.Do("click CloseSettings").Do("click Exit");
+            Assert.Contains("quit", Printed(() => game.Do("click Yes")));
         }
 
         [Fact]

@@ -73,7 +73,6 @@ namespace Tests
             game.AddSong("Hold", Hold, image: true);
             game.Start().StartSong("Hold");
             Assert.Equal("image.png", Get<Image>("Background").sprite.name);
-            Assert.Equal(AudioSetting.Current.HitVolume, Get<AudioSource>("HitPlayer").volume);
 
             var lines = new HashSet<string>();
             var falling = new List<float>();
@@ -171,8 +170,12 @@ namespace Tests
         public void SavedSettingsAreTheVolumesAndUnsavedOnesAreGone()
         {
             using var game = new Game();
+            game.AddSong("Hold", Hold);
             game.Start().Do("click Settings");
-            game.Do("set MusicVolume 0.4").Do("set SoundVolume 0.3").Do("set NotesVolume 0.2").Do("click SaveSettings");
+            Assert.Contains("plays scroll", Printed(() => game.Do("set MusicVolume 0.4")));
+            game.Do("set SoundVolume 0.3").Do("set NotesVolume 0.2");
+            Assert.Contains("plays on", Printed(() => game.Do("click Metronome")));
+            game.Do("click SaveSettings");
             Assert.False(Shown("SettingsPanel"));
             Assert.Equal(0.3f, Get<AudioSource>("SoundManager").volume);
 
@@ -183,7 +186,12 @@ namespace Tests
 
             game.Do("click Settings").Do("set MusicVolume 0.9").Do("click CloseSettings").Do("click Settings");
             Assert.Equal(0.4f, Get<Scrollbar>("MusicVolume").value);
-            Assert.Equal(0.2f, Get<Scrollbar>("NotesVolume").value);
+            Assert.True(Get<Toggle>("Metronome").isOn);
+
+            game.Do("click CloseSettings");
+            Assert.Contains("[SoundManager] plays metronome", Printed(() => game.StartSong("Hold")));
+            Assert.Equal(0.2f, Get<AudioSource>("HitPlayer").volume);
+            AudioSetting.Current.UseMetronome = false;
         }
     }
 }

@@ -167,6 +167,7 @@ namespace UnityEngine
 
         public static void Quit()
         {
+            Engine.Print("quit");
             Engine.Quit();
         }
 

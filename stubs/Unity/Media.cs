@@ -80,12 +80,11 @@ namespace UnityEngine
 
     public class Sprite : Object
     {
-        public Texture2D texture { get; private set; }
         public Rect textureRect { get; private set; }
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
-            return new Sprite { name = texture.name, texture = texture, textureRect = rect };
+            return new Sprite { name = texture.name, textureRect = rect };
         }
     }
 
