@@ -22,9 +22,10 @@ namespace UnityEngine
         internal static readonly List<GameObject> Objects = new List<GameObject>();
         internal static readonly List<GameObject> DestroyQueue = new List<GameObject>();
 
+        private static bool _running;
+
         public static bool Printing { get; set; } = true;
-        public static bool Running { get; private set; }
-        public static int FrameCount { get; private set; }
+        internal static int FrameCount { get; private set; }
 
         /// <summary>
         /// Runs the action on the loop's thread at the start of the next frame.
@@ -40,8 +41,8 @@ namespace UnityEngine
         public static void Run(bool realTime)
         {
             var clock = Stopwatch.StartNew();
-            Running = true;
-            while (Running)
+            _running = true;
+            while (_running)
             {
                 Step();
                 var wait = FrameCount * Time.fixedDeltaTime - clock.Elapsed.TotalSeconds;
@@ -78,9 +79,9 @@ namespace UnityEngine
             Time.time += Time.deltaTime;
         }
 
-        public static void Quit()
+        internal static void Quit()
         {
-            Running = false;
+            _running = false;
         }
 
         /// <summary>
