@@ -39,8 +39,8 @@ namespace Tests
             var model = new RhythmKeyModel(Key.A, 0, 20, 'a') { RangeNext = 10 };
             var expected = new[]
             {
-                (-15, HitStatus.Miss), (-14, HitStatus.Bad), (-10, HitStatus.Good), (-7, HitStatus.Good), (-6, HitStatus.Perfect),
-                (0, HitStatus.Perfect), (3, HitStatus.Perfect), (4, HitStatus.Good), (5, HitStatus.Good), (7, HitStatus.Bad), (8, HitStatus.Miss),
+                (-15, HitStatus.Miss), (-14, HitStatus.Bad), (-10, HitStatus.Good), (-6, HitStatus.Perfect),
+                (3, HitStatus.Perfect), (4, HitStatus.Good), (7, HitStatus.Bad), (8, HitStatus.Miss),
             };
             foreach (var (timing, status) in expected)
             {

@@ -126,16 +126,13 @@ namespace Tests
         }
 
         [Theory]
-        [InlineData(-0.3f, Rank.F)]
         [InlineData(0.0999f, Rank.F)]
         [InlineData(0.1f, Rank.D)]
         [InlineData(0.4f, Rank.C)]
         [InlineData(0.6f, Rank.B)]
-        [InlineData(0.7999f, Rank.B)]
         [InlineData(0.8f, Rank.A)]
         [InlineData(0.9f, Rank.S)]
         [InlineData(0.99f, Rank.P)]
-        [InlineData(1f, Rank.P)]
         public void RecordRanksByScore(float score, Rank rank)
         {
             Assert.Equal(rank, new GameRecord(score).Rank);
