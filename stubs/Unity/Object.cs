@@ -128,6 +128,10 @@ namespace UnityEngine
             ActiveSelf = value;
             Engine.Print($"[{name}] {(value ? "shown" : "hidden")}");
             Refresh();
+            foreach (var text in GetComponentsInChildren<TMPro.TextMeshProUGUI>().Where(t => value && activeInHierarchy && !string.IsNullOrEmpty(t.text)))
+            {
+                Engine.Print($"[{text.name}] {text.text}");
+            }
         }
 
         public T AddComponent<T>() where T : Component
