@@ -128,7 +128,11 @@ namespace UnityEngine
             ActiveSelf = value;
             Engine.Print($"[{name}] {(value ? "shown" : "hidden")}");
             Refresh();
-            foreach (var text in GetComponentsInChildren<TMPro.TextMeshProUGUI>().Where(t => value && activeInHierarchy && !string.IsNullOrEmpty(t.text)))
+            if (!activeInHierarchy)
+            {
+                return;
+            }
+            foreach (var text in GetComponentsInChildren<TMPro.TextMeshProUGUI>().Where(t => !string.IsNullOrEmpty(t.text)))
             {
                 Engine.Print($"[{text.name}] {text.text}");
             }
