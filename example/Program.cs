@@ -37,6 +37,7 @@ namespace Example
         public static void Start(string folder)
         {
             folder = Path.GetFullPath(folder);
+            Directory.CreateDirectory(folder);
             Application.dataPath = Path.Combine(folder, "Data");
             PlayerPrefs.Open(Path.Combine(folder, "prefs.json"));
             Time.fixedDeltaTime = 1f / 128;

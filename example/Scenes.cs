@@ -228,6 +228,7 @@ namespace Example
             gameEnd.AddListener(_ => musicPlayer.StopSyncing());
             gameEnd.AddListener(musicPlayer.Fadeout);
             Listen(gameEnd, endScreen, "Fadeout");
+            gameEnd.AddListener(_ => timer.enabled = false);
             var gameResult = Get<UnityEvent<GameResult>>(keyStatus, "_onResult");
             gameResult.AddListener(resultDisplay.DisplayResult);
             gameResult.AddListener(resultSaver.SaveResult);

@@ -70,7 +70,7 @@ namespace Tests
         public void APerfectGameOfASongWithAHold()
         {
             using var game = new Game();
-            game.AddSong("Hold", Hold, image: true);
+            game.AddSong("Hold", "120\n4\nab/c-/d\n", image: true);
             game.Start().StartSong("Hold");
             Assert.Equal("image.png", Get<Image>("Background").sprite.name);
 
@@ -191,6 +191,8 @@ namespace Tests
             game.Do("click CloseSettings");
             Assert.Contains("[SoundManager] plays metronome", Printed(() => game.StartSong("Hold")));
             Assert.Equal(0.2f, Get<AudioSource>("HitPlayer").volume);
+            Play(game, "Hold", false);
+            Assert.DoesNotContain("metronome", Printed(() => game.Frames(RhythmTimer.Frequency * 3)));
             AudioSetting.Current.UseMetronome = false;
         }
     }
