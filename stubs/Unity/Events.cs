@@ -139,6 +139,10 @@ namespace UnityEngine.EventSystems
                     handler.OnDeselect(eventData);
                 }
                 currentSelectedGameObject = selected;
+                if (selected != null && selected.activeInHierarchy)
+                {
+                    Engine.Print($"[{selected.name}] selected");
+                }
                 foreach (var handler in Handlers<ISelectHandler>(selected))
                 {
                     handler.OnSelect(eventData);

@@ -27,17 +27,32 @@ namespace UnityEngine
     /// </summary>
     public class AudioSource : Behaviour
     {
+        private float _volume = 1;
+
         public AudioClip clip { get; set; }
-        public float volume { get; set; } = 1;
         public float pitch { get; set; } = 1;
         public bool loop { get; set; }
         public bool isPlaying { get; private set; }
         public float time { get; set; }
 
+        /// <summary>
+        /// A change is printed when its value rounded to one decimal changes, so a fade prints a
+        /// line a tenth.
+        /// </summary>
+        public float volume
+        {
+            get => _volume;
+            set
+            {
+                PrintChange($"volume {_volume:0.0}", $"volume {value:0.0}");
+                _volume = value;
+            }
+        }
+
         public void Play()
         {
             isPlaying = clip != null;
-            Engine.Print($"[{name}] plays {clip?.name} from {time:0.00} s at volume {volume:0.00}");
+            Engine.Print($"[{name}] plays {clip?.name} from {(time == 0 ? 0 : time):0.00} s at volume {volume:0.00}");
         }
 
         public void Stop()
@@ -98,7 +113,17 @@ namespace UnityEngine
 
     public class CanvasGroup : Component
     {
-        public float alpha { get; set; } = 1;
+        private float _alpha = 1;
+
+        public float alpha
+        {
+            get => _alpha;
+            set
+            {
+                PrintChange($"alpha {_alpha:0.0}", $"alpha {value:0.0}");
+                _alpha = value;
+            }
+        }
     }
 
     public class ParticleSystem : Component

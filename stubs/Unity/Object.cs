@@ -272,6 +272,17 @@ namespace UnityEngine
         public T GetComponentInChildren<T>(bool includeInactive = false) => gameObject.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => gameObject.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>() => gameObject.GetComponentInParent<T>();
+
+        /// <summary>
+        /// Prints a value as a player would see it change, on a shown object.
+        /// </summary>
+        internal void PrintChange(string before, string after)
+        {
+            if (before != after && gameObject.activeInHierarchy)
+            {
+                Engine.Print($"[{name}] {after}");
+            }
+        }
     }
 
     public class Transform : Component
@@ -291,10 +302,21 @@ namespace UnityEngine
 
     public class RectTransform : Transform
     {
+        private Vector2 _anchoredPosition;
+
         public Vector2 anchorMin { get; set; }
         public Vector2 anchorMax { get; set; } = new Vector2(1, 1);
-        public Vector2 anchoredPosition { get; set; }
         public Rect rect { get; set; }
+
+        public Vector2 anchoredPosition
+        {
+            get => _anchoredPosition;
+            set
+            {
+                PrintChange($"at {_anchoredPosition.x}, {_anchoredPosition.y}", $"at {value.x}, {value.y}");
+                _anchoredPosition = value;
+            }
+        }
     }
 
     /// <summary>

@@ -44,6 +44,7 @@ namespace UnityEngine.UI
                 {
                     return;
                 }
+                PrintChange(_isOn ? "on" : "off", value ? "on" : "off");
                 _isOn = value;
                 if (value)
                 {
@@ -119,7 +120,9 @@ namespace UnityEngine.UI
                 {
                     return;
                 }
+                var before = _value;
                 _value = Mathf.Clamp01(value);
+                PrintChange($"{before:0.00}", $"{_value:0.00}");
                 onValueChanged.Invoke(_value);
             }
         }
@@ -166,9 +169,28 @@ namespace TMPro
     public class TextMeshProUGUI : MonoBehaviour
     {
         private string _text;
+        private Color _color = Color.white;
+        private Material _fontMaterial = new Material("default");
 
-        public Color color { get; set; } = Color.white;
-        public Material fontMaterial { get; set; }
+        public Color color
+        {
+            get => _color;
+            set
+            {
+                PrintChange($"colour #{ColorUtility.ToHtmlStringRGBA(_color)}", $"colour #{ColorUtility.ToHtmlStringRGBA(value)}");
+                _color = value;
+            }
+        }
+
+        public Material fontMaterial
+        {
+            get => _fontMaterial;
+            set
+            {
+                PrintChange($"material {_fontMaterial?.name}", $"material {value?.name}");
+                _fontMaterial = value;
+            }
+        }
 
         public string text
         {
