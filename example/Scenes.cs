@@ -183,7 +183,7 @@ namespace Example
             var autoplayMark = Add<Assets.codes.UI.PlayScene.AutoplayMark>(autoplayMarkObject);
             Text(autoplayMarkObject, "AUTO");
             var delay = Make("Delay", playView);
-            var displayDelay = Add<DisplayDelay>(delay, "_text", Text(delay));
+            var displayDelay = Add<DisplayDelay>(delay, "_text", Text(delay), "_neutral", Color.white, "_early", new Color(0, 0.5f, 1), "_late", Color.red);
 
             var result = Make("Result", null, false);
             var texts = new[] { "Perfect", "Good", "Bad", "Miss", "Score", "Rank" }.Select(name => Text(Make(name, result))).ToArray();
