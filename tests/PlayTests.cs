@@ -27,9 +27,9 @@ namespace Tests
 
         /// <summary>
         /// Plays the song to its result; with hits, each key goes down on its note's hit tick and
-        /// a hold's key comes up on the tick of its end.
+        /// a hold's key comes up on the tick of its end, unless holds are kept down.
         /// </summary>
-        private static void Play(Game game, string title, bool hit, Action eachFrame = null)
+        private static void Play(Game game, string title, bool hit, Action eachFrame = null, bool releaseHolds = true)
         {
             var keys = new Dictionary<int, List<(Key, bool)>>();
             for (var model = new FileParser().GetKeyModel(Model(title)).Item1; hit && model != null; model = model.NextModel)
@@ -38,7 +38,7 @@ namespace Tests
                 {
                     Add(model.HitOffset, model.Key, true);
                 }
-                if (model.Type != HitType.Press)
+                if (model.Type != HitType.Press && (releaseHolds || model.Type != HitType.Release))
                 {
                     Add(model.Type == HitType.Normal ? model.HitOffset + 1 : model.HitOffset, model.Key, false);
                 }
@@ -99,6 +99,27 @@ namespace Tests
             Assert.Equal(5, Regex.Matches(printed, @"\[Status\] Perfect").Count);
             Assert.Equal(new[] { "5", "0", "0", "0", "P" }, new[] { "Perfect", "Good", "Bad", "Miss", "Rank" }.Select(Text));
             Assert.Equal(1f, Record("Hold").Score);
+        }
+
+        [Fact]
+        public void AHoldThatIsNotReleasedMissesAtTheEndOfItsReleaseWindow()
+        {
+            using var game = new Game();
+            game.AddSong("Hold", Hold);
+            game.Start().StartSong("Hold");
+            var release = new FileParser().GetKeyModel(Model("Hold")).Item1.NextModel.NextModel.NextModel;
+            var missTick = 0;
+            Play(game, "Hold", true, () =>
+            {
+                if (missTick == 0 && Get<Image>("Character").sprite?.name == "good")
+                {
+                    missTick = RhythmTimer.CountTotal;
+                }
+            }, releaseHolds: false);
+
+            Assert.Equal(HitType.Release, release.Type);
+            Assert.Equal(release.HitOffset + release.RangeNext, missTick);
+            Assert.Equal(new[] { "4", "1" }, new[] { "Perfect", "Miss" }.Select(Text));
         }
 
         [Fact]

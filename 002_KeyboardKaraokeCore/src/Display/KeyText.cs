@@ -133,9 +133,9 @@ namespace KeyboardKaraoke.Core.Display {
 					return;
 				}
 			} else {
-				// Past the late window (plus hold length) the key is dropped, reporting a miss
-				// only if it was still waiting for input.
-				if (_timer >= StayFrequency + _model.RangeNext + _length) {
+				// Past the late window (plus hold length, counted from the first drop offset) the key
+				// is dropped, reporting a miss only if it was still waiting for input.
+				if (_positionTimer >= StayFrequency + _model.RangeNext + _length) {
 					if (_registered) {
 						_rhythmInput.OnDrumHit.Invoke(RhythmInputModel.Miss(_model.Key));
 					}
