@@ -97,6 +97,7 @@ namespace Tests
             Assert.Superset(new HashSet<string> { "ab", "c-", "d" }, lines);
             Assert.True(falling.Count > 100 && falling[1] < falling[0]);
             Assert.Equal(5, Regex.Matches(printed, @"\[Status\] Perfect").Count);
+            Assert.Equal(11, Regex.Matches(printed, @"plays score").Count);
             Assert.Equal(new[] { "5", "0", "0", "0", "P" }, new[] { "Perfect", "Good", "Bad", "Miss", "Rank" }.Select(Text));
             Assert.Equal(1f, Record("Hold").Score);
         }

@@ -144,11 +144,12 @@ namespace KeyboardKaraoke.UI
             }
             catch (Exception e)
             {
+                _onGameLoadError.Invoke();
                 if (_logger != null)
                 {
                     _logger.Clear();
                     // InvalidOperationException gets a generic message. Other errors show their
-                    // own text. Without a logger, errors are swallowed.
+                    // own text. Without a logger, errors are not shown.
                     if (e is InvalidOperationException)
                     {
                         _logger.AppendError("An internal error occured.");
@@ -158,7 +159,6 @@ namespace KeyboardKaraoke.UI
                         _logger.Append("Failed to load game. The game file may be invalid.");
                         _logger.AppendError(e.Message);
                     }
-                    _onGameLoadError.Invoke();
                     _logger.Show();
                 }
             }

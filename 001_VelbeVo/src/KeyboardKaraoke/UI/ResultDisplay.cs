@@ -136,12 +136,12 @@ namespace KeyboardKaraoke.UI
 
                 _animator.SetBool("ScoreDone", true);
             }
-            else if (!_isSoundPlayedInThisPercentage && (int)_currentDisplayScore % 10 == 0)
+            else if (!_isSoundPlayedInThisPercentage && (int)(_currentDisplayScore * 100) % 10 == 0)
             {
                 PlaySoundIncrease();
                 _isSoundPlayedInThisPercentage = true;
             }
-            else
+            else if ((int)(_currentDisplayScore * 100) % 10 != 0)
             {
                 _isSoundPlayedInThisPercentage = false;
             }

@@ -25,6 +25,7 @@ namespace VelbeVo.UICommon
             _title.text = model.Title;
             _content.text = model.Content;
             _parent = parent;
+            _cancelAction = null;
 
             parent.Deactivate();
 
@@ -76,8 +77,7 @@ namespace VelbeVo.UICommon
         }
 
         /// <summary>
-        /// Runs the cancel action if the model set one, then closes. _cancelAction keeps its value
-        /// from an earlier dialog when the new model marks none.
+        /// Runs the cancel action if the model set one, then closes.
         /// </summary>
         public void Cancel()
         {

@@ -31,14 +31,18 @@ namespace VelbeVo.UICommon
         }
 
         /// <summary>
-        /// A coroutine. A new load cancels any unfinished one first, so rows from two loads never
-        /// mix.
+        /// A coroutine. A new load cancels any unfinished one and clears the rows of a finished one
+        /// first, so rows from two loads never mix.
         /// </summary>
         public IEnumerator UpdateContents(IEnumerable<T> models, bool selectFirst)
         {
             if (_loading)
             {
                 CancelLoading();
+            }
+            else
+            {
+                ClearContents();
             }
 
             DisplayLoading();

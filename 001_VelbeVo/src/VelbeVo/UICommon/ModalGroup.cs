@@ -29,9 +29,9 @@ namespace VelbeVo.UICommon
             Preheat();
 
             _selectables = _targetTransform.GetComponentsInChildren<Selectable>(true);
-            // Remembers the current focus so the next Activate can reselect it; this throws if
-            // nothing is selected.
-            _lastSelected = UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject.GetComponent<Selectable>();
+            // Remembers the current focus so the next Activate can reselect it, if anything is
+            // selected.
+            _lastSelected = UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject?.GetComponent<Selectable>();
             _inactived = true;
             foreach (var selectable in _selectables)
             {
