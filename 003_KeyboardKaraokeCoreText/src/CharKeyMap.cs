@@ -37,7 +37,7 @@ namespace KeyboardKaraoke.Core.Text
             foreach (var key in Keyboard.current.allKeys)
             {
                 var displayName = key.displayName;
-                if (displayName.Length >= 2) continue;
+                if (displayName.Length != 1) continue;
 
                 var firstChar = displayName[0];
                 if (firstChar == Separator || IgnoreList.Contains(firstChar)) continue;

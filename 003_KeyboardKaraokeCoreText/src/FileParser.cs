@@ -136,7 +136,7 @@ namespace KeyboardKaraoke.Core.Text
             // The request's completion cancels the 10 s delay. If the delay finishes first, done
             // is still false and the request is aborted.
             var uri = new Uri(musicFilePath);
-            var req = UnityWebRequestMultimedia.GetAudioClip(uri, AudioType.OGGVORBIS);
+            using var req = UnityWebRequestMultimedia.GetAudioClip(uri, AudioType.OGGVORBIS);
             req.SendWebRequest().completed += (op) => 
             {
                 done = true;
@@ -198,7 +198,7 @@ namespace KeyboardKaraoke.Core.Text
             }
 
             var uri = new Uri(extendedImageFilePath);
-            var req = UnityWebRequestTexture.GetTexture(uri);
+            using var req = UnityWebRequestTexture.GetTexture(uri);
             req.SendWebRequest().completed += (op) =>
             {
                 done = true;

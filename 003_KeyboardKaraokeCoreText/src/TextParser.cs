@@ -237,11 +237,11 @@ namespace KeyboardKaraoke.Core.Text
             foreach (var key in Keyboard.current.allKeys)
             {
                 var displayName = key.displayName;
-                if (displayName.Length >= 2) continue;
+                if (displayName.Length != 1) continue;
 
                 var firstChar = displayName[0];
-                // Multi-character names such as "Space" are skipped. The ContainsKey check keeps a
-                // duplicate display name from throwing in Add.
+                // Empty and multi-character names such as "Space" are skipped. The ContainsKey check
+                // keeps a duplicate display name from throwing in Add.
                 if (firstChar == Separator || Array.IndexOf(IgnoreList, firstChar) >= 0 || _map.ContainsKey(firstChar)) continue;
                 _map.Add(firstChar, key.keyCode);
 

@@ -8,7 +8,7 @@ using StbImageSharp;
 
 namespace UnityEngine.Networking
 {
-    public class UnityWebRequest
+    public class UnityWebRequest : IDisposable
     {
         public enum Result
         {
@@ -63,6 +63,11 @@ namespace UnityEngine.Networking
         public void Abort()
         {
             _aborted = true;
+        }
+
+        public void Dispose()
+        {
+            Abort();
         }
     }
 
