@@ -169,7 +169,9 @@ namespace Tests
             game.Start();
             PlayerPrefs.SetString(Model("Hold").Id, JsonUtility.ToJson(new GameRecord(0.5f)));
 
-            game.StartSong("Hold");
+            game.Do("click Hold").Do("click Start").Do("click Other");
+            game.Until(() => ActiveScene == GameManager.PlayScene && RhythmTimer.CountTotal > 0);
+            Assert.Equal(Model("Hold").Id, GameManager.Current.GetGameId());
             Play(game, "Hold", false);
             Assert.Equal("F", Text("Rank"));
             Assert.False(Shown("NewScore") || Shown("NewRank"));

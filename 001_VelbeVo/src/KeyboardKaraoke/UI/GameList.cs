@@ -130,7 +130,8 @@ namespace KeyboardKaraoke.UI
             if (_loading)
                 CancelLoading();
 
-            var path = CurrentModel.FullPath;
+            var model = CurrentModel;
+            var path = model.FullPath;
             try
             {
                 // Both reads start before either is awaited, so music and image load together.
@@ -138,9 +139,9 @@ namespace KeyboardKaraoke.UI
                 var imgTask = _fileParser.ReadSpriteAsync(path);
                 var bgm = await bgmTask;
                 var img = await imgTask;
-                var (keyModel, lyrics ,lengthPerChunk) = _fileParser.GetKeyModel(CurrentModel);
-                PlayerPrefs.SetString("lastPlay", CurrentModel.Id);
-                _gameManager.SetGame(CurrentModel, bgm, keyModel, lyrics, img, lengthPerChunk, _autoPlayCheck.isOn);
+                var (keyModel, lyrics ,lengthPerChunk) = _fileParser.GetKeyModel(model);
+                PlayerPrefs.SetString("lastPlay", model.Id);
+                _gameManager.SetGame(model, bgm, keyModel, lyrics, img, lengthPerChunk, _autoPlayCheck.isOn);
             }
             catch (Exception e)
             {
