@@ -73,10 +73,10 @@ namespace KeyboardKaraoke.Core.Text
                 !File.Exists(bgmFilePath))
                 return null;
 
-            var (bpm, end) = GetGameData(dataFilePath);
-            if (bpm < 0 || end < 0) return null;
+            var (bpm, offset) = GetGameData(dataFilePath);
+            if (bpm < 0 || offset < 0) return null;
 
-            return new GameModel(dir.Name, bpm, end, GetId(dir.FullName), dir.FullName);
+            return new GameModel(dir.Name, bpm, offset, GetId(dir.FullName), dir.FullName);
         }
 
         /// <summary>
@@ -110,16 +110,16 @@ namespace KeyboardKaraoke.Core.Text
         private (int, int) GetGameData(StreamReader streamReader)
         {
             var rawBpm = streamReader.ReadLine();
-            var rawEnd = streamReader.ReadLine();
+            var rawOffset = streamReader.ReadLine();
             // The first line is bpm and the second is the start offset, limited to 0..100. Any
             // failure yields (-1, -1), which ReadMeta treats as invalid.
             if (!int.TryParse(rawBpm, out var bpm) ||
-                !int.TryParse(rawEnd, out var end) ||
+                !int.TryParse(rawOffset, out var offset) ||
                 !RhythmEnvironment.IsValidBpm(bpm) ||
-                end < 0 || end > 100)
+                offset < 0 || offset > 100)
                 return (-1, -1);
 
-            return (bpm, end);
+            return (bpm, offset);
         }
 
         public async Task<AudioClip> ReadBgmAsync(string path)

@@ -177,8 +177,8 @@ namespace KeyboardKaraoke.Core.Text
             int maxCharInChunk = 0;
             int currentCntInChunk = 0;
             bool checkLatch = false;
-            bool isChunkLineEnded = true;
-            bool isChunkRest = true;
+            bool isChunkOnlyRest = true;
+            bool isChunkOnlyPress = true;
 
             // check
             var character = 0;
@@ -190,11 +190,11 @@ namespace KeyboardKaraoke.Core.Text
                 char raw = (char)character;
                 if (raw == Separator)
                 {
-                    if (!isChunkRest && !isChunkLineEnded)
+                    if (!isChunkOnlyPress && !isChunkOnlyRest)
                         maxCharInChunk = Math.Max(maxCharInChunk, currentCntInChunk);
                     currentCntInChunk = 0;
-                    isChunkRest = true;
-                    isChunkLineEnded = true;
+                    isChunkOnlyPress = true;
+                    isChunkOnlyRest = true;
                     continue;
                 }
 
@@ -211,9 +211,9 @@ namespace KeyboardKaraoke.Core.Text
                 }
 
                 // These stay true only while every character so far in the chunk is '-'
-                // (isChunkRest) or ' ' (isChunkLineEnded).
-                isChunkRest &= raw == PressChar;
-                isChunkLineEnded &= raw == RestChar;
+                // (isChunkOnlyPress) or ' ' (isChunkOnlyRest).
+                isChunkOnlyPress &= raw == PressChar;
+                isChunkOnlyRest &= raw == RestChar;
             }
             maxCharInChunk = Math.Max(maxCharInChunk, currentCntInChunk);
             return maxCharInChunk;

@@ -50,10 +50,10 @@ namespace KeyboardKaraoke.Core.Display {
 		/// sequence starts.
 		/// </summary>
 		internal void Init(RhythmKeyModel model, ObjectPool<KeyText> pool) {
-			var num = (int)model.Key;
-			num += 11;
-			num %= 26;
-			_anchorX = (float)num / 26f;
+			var column = (int)model.Key;
+			column += 11;
+			column %= 26;
+			_anchorX = column / 26f;
 			var v = new Vector2(_anchorX, 1);
 			_rectTransform.anchorMin = v;
 			_rectTransform.anchorMax = v;

@@ -13,13 +13,13 @@ namespace KeyboardKaraoke.Core.Rhythm {
 		internal RhythmInputModel(Key key, RhythmKeyModel model) {
 			this.Key = key;
 			// Negative offset is early, positive late; each side is judged against its own range.
-			var g = RhythmTimer.GetHitTiming(model);
-			Timing = Math.Abs(g);
-			_isLate = g > 0;
+			var timing = RhythmTimer.GetHitTiming(model);
+			Timing = Math.Abs(timing);
+			_isLate = timing > 0;
 			int range = _isLate ? model.RangeNext : model.RangeBefore;
 			Type = model.Type;
 
-			Status = TimingToStatus(Math.Abs(g), range);
+			Status = TimingToStatus(Math.Abs(timing), range);
 		}
 
 		/// <summary>

@@ -38,15 +38,15 @@ namespace KeyboardKaraoke.Core.Rhythm {
 				// Negative remainder: after the next OnNext, count that many OnTime ticks before
 				// starting.
 				_counter = -real;
-				RhythmTimer.Current.OnNext.AddListener(() => RhythmTimer.Current.OnTime.AddListener(Hget));
+				RhythmTimer.Current.OnNext.AddListener(() => RhythmTimer.Current.OnTime.AddListener(CountDownToPlay));
 			}
 
-			void Hget() {
+			void CountDownToPlay() {
 				_counter--;
 				if (_counter < 1) {
 					PlayMusic();
 					// Removes itself so music starts only once.
-					RhythmTimer.Current.OnTime.RemoveListener(Hget);
+					RhythmTimer.Current.OnTime.RemoveListener(CountDownToPlay);
 				}
 			}
 		}

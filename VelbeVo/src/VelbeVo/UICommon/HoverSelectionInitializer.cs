@@ -24,8 +24,8 @@ namespace VelbeVo.UICommon
 
         public void Init()
         {
-            var limit = FindObjectsOfType<Selectable>(true);
-            foreach (var select in limit)
+            var selectables = FindObjectsOfType<Selectable>(true);
+            foreach (var select in selectables)
             {
                 if (select.gameObject.GetComponent<HoverSelector>() == null)
                 {
