@@ -116,7 +116,7 @@ namespace KeyboardKaraoke.Core.Text
             if (!int.TryParse(rawBpm, out var bpm) ||
                 !int.TryParse(rawOffset, out var offset) ||
                 !RhythmEnvironment.IsValidBpm(bpm) ||
-                offset < 0 || offset > 100)
+                offset < 0 || offset > RhythmEnvironment.MaxStartTime)
                 return (-1, -1);
 
             return (bpm, offset);
@@ -127,7 +127,6 @@ namespace KeyboardKaraoke.Core.Text
             using var cancelSource = new CancellationTokenSource();
             var cancelToken = cancelSource.Token;
 
-            var dataFilePath = Path.Combine(path, _dataFileName);
             var musicFilePath = Path.Combine(path, _musicFileName);
 
             await _fileHeaderChecker.ValidateHeaderAsync("ogg", musicFilePath);
@@ -180,7 +179,6 @@ namespace KeyboardKaraoke.Core.Text
             using var cancelSource = new CancellationTokenSource();
             var cancelToken = cancelSource.Token;
 
-            var dataFilePath = Path.Combine(path, _dataFileName);
             var imageFilePath = Path.Combine(path, _imgFileName);
 
             var done = false;
@@ -221,8 +219,7 @@ namespace KeyboardKaraoke.Core.Text
             if (req.result == UnityWebRequest.Result.Success)
             {
                 var tex = DownloadHandlerTexture.GetContent(req);
-                var sprite = Sprite.Create(tex, new(0f, 0f, tex.width, tex.height), new(0.5f, 0.5f));
-                return sprite;
+                return Sprite.Create(tex, new(0f, 0f, tex.width, tex.height), new(0.5f, 0.5f));
             }
             return null;
         }

@@ -284,8 +284,7 @@ namespace KeyboardKaraoke.Core.Text
         private IEnumerable<char> TrimData(IEnumerable<char> str)
         {
             // trim when there are pressing key and resting key only
-            var trimmed = RemoveWhenOnly(RemoveWhenOnly(str, PressChar), RestChar);
-            return trimmed;
+            return RemoveWhenOnly(RemoveWhenOnly(str, PressChar), RestChar);
         }
 
         /// <summary>
